@@ -390,6 +390,8 @@ namespace PecaEnding
                 tmpPicFileList.Add( picFile );
             }
 
+            _firstPicFile = null;
+            _lastPicFile = null;
             if( tmpPicFileList.Count > 0 && tmpPicFileList[0].IsFirstPic() )
             {
                 _firstPicFile = tmpPicFileList[0];
