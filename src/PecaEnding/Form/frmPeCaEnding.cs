@@ -177,18 +177,16 @@ namespace PecaEnding.Forms
         //------------------
         private void btnVideo_Click( object sender, EventArgs e )
         {
-            if( dlgOpenFile.ShowDialog( this ) == DialogResult.OK )
+            if( _browseFile( txtVideoPath ) )
             {
-                txtVideoPath.Text = dlgOpenFile.FileName;
                 _setVideo();
             }
         }
 
         private void btnMusic_Click( object sender, EventArgs e )
         {
-            if( dlgOpenFile.ShowDialog( this ) == DialogResult.OK )
+            if( _browseFile( txtMusicPath ) )
             {
-                txtMusicPath.Text = dlgOpenFile.FileName;
                 _endingManage.urlMusic = txtMusicPath.Text;
             }
         }
@@ -204,10 +202,20 @@ namespace PecaEnding.Forms
 
         private void btnScrollFile_Click( object sender, EventArgs e )
         {
-            if( dlgOpenFile.ShowDialog( this ) == DialogResult.OK )
+            _browseFile( txtScrollPath );
+        }
+
+        /// <summary>
+        /// ファイルを選ばせてtxtへ入れる。選んだらtrue
+        /// </summary>
+        private bool _browseFile( TextBox txt )
+        {
+            if( dlgOpenFile.ShowDialog( this ) != DialogResult.OK )
             {
-                txtScrollPath.Text = dlgOpenFile.FileName;
+                return false;
             }
+            txt.Text = dlgOpenFile.FileName;
+            return true;
         }
 
         private void _setVideo()
