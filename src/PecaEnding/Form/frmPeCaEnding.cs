@@ -293,7 +293,7 @@ namespace PecaEnding.Forms
         private void btnStart_Click( object sender, EventArgs e )
         {
             _controlsToSetting();
-            _endingManage.Init( _pathOrDefault( _setting.PicsFolderPath, EndingManage.PICS_FOLDER ) );
+            _initPics();
             _endingManage.stepSec = _setting.StepMin * 60;
             _setVolume( false );
             _endingManage.Start( _setting.IntervalPattern == 1, _setting.RotationPic == 1 );
