@@ -295,7 +295,6 @@ namespace PecaEnding.Forms
             _controlsToSetting();
             _initPics();
             _endingManage.stepSec = _setting.StepMin * 60;
-            _setVolume( false );
             _endingManage.Start( _setting.IntervalPattern == 1, _setting.RotationPic == 1 );
             _endingManage.setTimer( tmStep, _setting.MusicSec, _endingManage.getLength() );
             tmStep.Start();
