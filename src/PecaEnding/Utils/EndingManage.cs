@@ -38,7 +38,7 @@ namespace PecaEnding
 
         private PicFile _firstPicFile = null;
         private PicFile _lastPicFile = null;
-        private bool _fgRoopPics = false;
+        private bool _fgLoopPics = false;
 
         private emState _state = emState.EM_STATE_STOP;
         public emState STATE
@@ -149,7 +149,7 @@ namespace PecaEnding
             }
 
             int idx = _currentStep - 1;
-            if( _fgRoopPics )
+            if( _fgLoopPics )
             {
                 idx = idx % _picFileList.Count;
             }
@@ -305,9 +305,9 @@ namespace PecaEnding
         /// 動画、音楽の再生を開始する
         /// </summary>
         /// <param name="fgFastForward">動画を早送りで再生する場合はtrue</param>
-        public void Start( bool fgFastForward, bool fgRoopPic )
+        public void Start( bool fgFastForward, bool fgLoopPic )
         {
-            _fgRoopPics = fgRoopPic;
+            _fgLoopPics = fgLoopPic;
 
             // step計算用カウント
             _currentStep = 0;
@@ -336,7 +336,7 @@ namespace PecaEnding
         /// </summary>
         public void Init( string picsPath )
         {
-            _fgRoopPics = false;
+            _fgLoopPics = false;
 
             // step計算用カウント
             _currentStep = 0;
